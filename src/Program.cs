@@ -23,13 +23,22 @@ namespace Zathrottler
 
             exitMenuItem.Click += (sender, e) =>
             {
+                // Gives a throttled game back Normal priority and all cores before the program ends.
+                aTimer.Stop();
+                try {
+                    foreach (var p in Process.GetProcessesByName("Astellia")) {
+                        p.PriorityClass = ProcessPriorityClass.Normal;
+                        p.ProcessorAffinity = (IntPtr)((1L << Environment.ProcessorCount) - 1);
+                    }
+                } catch (Exception) {
+                }
                 notifyIcon.Dispose();
                 Application.Exit();
             };
 
             notifyIcon = new NotifyIcon
             {
-                Icon = System.Drawing.Icon.ExtractAssociatedIcon(AppDomain.CurrentDomain.FriendlyName),
+                Icon = System.Drawing.Icon.ExtractAssociatedIcon(Application.ExecutablePath),
                 Text = "Astellia Zathrottler",
                 ContextMenuStrip = contextMenu,
                 Visible = true
