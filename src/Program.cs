@@ -66,10 +66,9 @@ namespace Zathrottler
                 // Throws when no "Astellia" process is running; the empty catch below turns that
                 // into a silent skip until the next tick, and only the first match is adjusted.
                 var p = Process.GetProcessesByName("Astellia")[0];
-                var mainWindowHandle = p.MainWindowHandle;
                 // A minimized or windowless game has a zero handle, which never equals the
                 // foreground window, so it is throttled.
-                if (GetForegroundWindow() == mainWindowHandle) {
+                if (GetForegroundWindow() == p.MainWindowHandle) {
                     p.PriorityClass = ProcessPriorityClass.Normal;
                     // All-cores mask: with 4 processors, (1 << 4) - 1 = 0xF selects cores 0 to 3.
                     p.ProcessorAffinity = (IntPtr)((1L << Environment.ProcessorCount) - 1);
